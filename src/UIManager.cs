@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Telbetor;
+using Ketchapp;
 
 public class UIManager : MonoBehaviour {
 
@@ -548,7 +548,7 @@ public class UIManager : MonoBehaviour {
 
     public void OnclickShowPrivacySettings()
     {
-        Telbetor.TelbetorPromo.ShowGDPR();
+        KetchappPromo.ShowGDPR();
     }
 
     IEnumerator ChronoDoubleCoin(float _duration)
