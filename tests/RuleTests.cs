@@ -37,6 +37,7 @@ public class RuleTests : Harness
         Assert.Equal("3rd", TextOf("AI 3 rank"));
         Assert.True(Named("txt_rank").transform.localScale.x < 1);
 
+        Drop(Bot(3), 150);
         Drop(Player, 50);
         Do("wait 0.1");
         Assert.Equal("4th", TextOf("txt_rank"));
