@@ -223,9 +223,7 @@ public class Game
         Ring ring = Make("Ring", null, new Vector3(0, 5, 60)).AddComponent<Ring>();
         ring.gameObject.AddComponent<Animator>();
         GameObject ringTrigger = Make("Ring Trigger", ring.transform, ring.transform.position);
-        BoxCollider ringBox = ringTrigger.AddComponent<BoxCollider>();
-        ringBox.isTrigger = true;
-        ringBox.size = new Vector3(10, 14, 4);
+        Trigger(ringTrigger, new Vector3(10, 14, 4));
         Set(ring, "collider", ringTrigger.AddComponent<Trigger>());
 
         // A low wall facing the racers: a player who jumps in time passes over it.

@@ -124,8 +124,10 @@ public class Racer : MonoBehaviour
         {
             if (mode == Mode.Fly)
                 velocity += Vector3.up * -gravity * Time.deltaTime;
+            else
+                boostTimeLeft -= Time.deltaTime;
             transform.position += velocity * Time.deltaTime;
-            if (mode == Mode.Boost && (boostTimeLeft -= Time.deltaTime) <= 0)
+            if (mode == Mode.Boost && boostTimeLeft <= 0)
             {
                 b_isInBoostState = false;
                 SetMode(Mode.Fly);
