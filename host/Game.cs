@@ -176,7 +176,7 @@ public class Game
         // Where each screen's elements sit, as the scene lays them out.
         foreach (string group in new[] {
             "startScreen: txt_RaceStartScreen go_removeAdsButton",
-            "endScreen: txt_end img_end LogoInstagram LogoFacebook t_share t_placementInitial t_jumpInitial t_coinsInitial t_shareInitial",
+            "endScreen: txt_end img_end LogoInstagram LogoFacebook t_share t_placementInitial t_jumpInitial t_coinsInitial t_shareInitial t_placement t_jump t_coins",
             "t_coins: txt_coincollected Img_coincollected",
             "t_HudScreen: txt_currentLevel txt_nextLevel LevelProgression DrapeauProgression StartPos EndPos coin_follow",
             "coin_global_hud: txt_hud_coinsCount Img_hud_coinsCount",
@@ -305,10 +305,12 @@ public class Game
             case "multiply":
                 if (Click("btnMultiply"))
                     named["btnMultiply"].GetComponent<MultiplyCoinEarn>().OnClickMultiply();
+                Engine.Frame();
                 break;
             case "double":
                 if (Click("btnDoubleCoin"))
                     ui.StartDoubleGain.OnClickDoubleCoin();
+                Engine.Frame();
                 break;
             case "settings" when arg == "open" || arg == "close":
                 ui.DisplayParameters(arg == "open");
@@ -354,7 +356,7 @@ public class Game
         }
     }
 
-    /// <summary>What the screen shows: the active texts by object name, the active images.</summary>
+    /// <summary>What the screen shows: the active texts by object name, the active images, the active toggles.</summary>
     public string Screen()
     {
         string shown = "";
@@ -362,6 +364,8 @@ public class Game
             shown += $"{text.name}: {text.text}\n";
         foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>())
             shown += $"{image.name}: image {image.sprite?.name ?? "-"}, fill {image.fillAmount:0.00}, {image.color}\n";
+        foreach (Toggle toggle in UnityEngine.Object.FindObjectsOfType<Toggle>())
+            shown += $"{toggle.name}: {(toggle.isOn ? "on" : "off")}\n";
         return shown;
     }
 }

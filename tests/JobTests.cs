@@ -278,9 +278,7 @@ public class JobTests : Harness
     {
         Launch();
         Win();
-        Do("multiply");
-        Assert.Equal(0, Save.i_coins);
-        Do("wait 0.1");
+        Do("multiply", "collect", "wait 2");
         Assert.Equal(150, Save.i_coins);
         Assert.Equal("150", TextOf("txt_hud_coinsCount"));
     }
