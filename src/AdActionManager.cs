@@ -28,8 +28,8 @@ public class AdActionManager : MonoBehaviour
 
     public void AskForAd(Action planned, Action cancel)
     {
-        // Only one request at a time; later calls are dropped until Success or Failure clears the
-        // flag.
+        // Only one request at a time; later calls are dropped until Success, Failure or a request
+        // cancelled below clears the flag.
         if (alreadyAskedForAd)
             return;
         
@@ -43,6 +43,7 @@ public class AdActionManager : MonoBehaviour
                 Debug.LogWarning("AdManager not subscribed to ad requests");
         
             cancel?.Invoke();
+            ResetState();
 
             return;
         }

@@ -19,6 +19,7 @@ public class AdManager : MonoBehaviour
     public static float f_interstitialTimerStartValue = 30f;
     float _f_interstitialTimer;
     bool b_rewardedClosed = false;
+    bool b_rewarded = false;
     public static AdManager Instance { get; private set; }
 
     /// <summary>
@@ -80,8 +81,11 @@ public class AdManager : MonoBehaviour
         // next one.
         if (IronSource.Agent.isRewardedVideoAvailable())
         {
-            // Cleared before showing so GiveRewardCoroutine waits for this ad's close.
+            // Cleared before showing so GiveRewardCoroutine waits for this ad's close, and the
+            // previous ad's close no longer cancels.
             b_rewardedClosed = false;
+            b_rewarded = false;
+            StopCoroutine("CancelIfNotRewardedCoroutine");
             Debug.Log("isRewardedVideoAvailableTrue and Show rewarded");
             IronSource.Agent.showRewardedVideo();
         }
@@ -160,6 +164,7 @@ public class AdManager : MonoBehaviour
     {
         Debug.Log("RewardedVideoAdClosedEvent");
         b_rewardedClosed = true;
+        StartCoroutine("CancelIfNotRewardedCoroutine");
     }
 
     // Invoked when there is a change in the ad availability status.
@@ -185,6 +190,7 @@ public class AdManager : MonoBehaviour
     void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         Debug.Log("RewardedVideoAdRewardedEvent " + placement.getPlacementName());
+        b_rewarded = true;
 
         // Stopping first leaves only one waiting coroutine if the rewarded callback repeats, so
         // AdOverEvent fires once. Stopping by name needs the string form of StartCoroutine.
@@ -216,6 +222,17 @@ public class AdManager : MonoBehaviour
         // Restarting the gap keeps an interstitial from following right after a rewarded ad.
         _f_interstitialTimer = 0;
         AdOverEvent?.Invoke();
+    }
+
+    /// <summary>
+    /// A video closed before its end brings no rewarded callback. The reward may still follow the
+    /// close, so it gets a second of real time; then the request is cancelled.
+    /// </summary>
+    IEnumerator CancelIfNotRewardedCoroutine()
+    {
+        yield return new WaitForSecondsRealtime(1);
+        if (!b_rewarded)
+            AdCancelEvent?.Invoke();
     }
 
     // Invoked when the Banner has been loaded
@@ -255,8 +272,8 @@ public class AdManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the interstitial-closed, rewarded and rewarded-show-failed handlers change game state;
-    /// the rest log or do nothing.
+    /// Only the interstitial-closed, rewarded-closed, rewarded and rewarded-show-failed handlers
+    /// change game state; the rest log or do nothing.
     /// </summary>
     void InitiateIronSourceCallbakcs()
     {

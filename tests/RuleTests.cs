@@ -84,13 +84,30 @@ public class RuleTests : Harness
     }
 
     [Fact]
-    public void An_ad_request_nobody_listens_to_is_cancelled()
+    public void An_ad_request_nobody_listens_to_is_cancelled_and_the_next_one_is_taken()
     {
         Launch();
         AdActionManager lone = new GameObject("lone").AddComponent<AdActionManager>();
-        bool cancelled = false;
-        lone.AskForAd(() => { }, () => cancelled = true);
-        Assert.True(cancelled);
+        int cancelled = 0;
+        lone.AskForAd(() => { }, () => cancelled++);
+        lone.AskForAd(() => { }, () => cancelled++);
+        Assert.Equal(2, cancelled);
+    }
+
+    [Fact]
+    public void A_rewarded_video_closed_before_its_end_cancels_the_request_and_frees_the_next()
+    {
+        Launch();
+        Action<IronSourcePlacement> reward = IronSourceEvents.onRewardedVideoAdRewardedEvent;
+        IronSourceEvents.onRewardedVideoAdRewardedEvent = null;
+        int rewarded = 0, cancelled = 0;
+        AdActionManager.Instance.AskForAd(() => rewarded++, () => cancelled++);
+        Do("wait 1.5");
+        Assert.Equal((0, 1), (rewarded, cancelled));
+        IronSourceEvents.onRewardedVideoAdRewardedEvent = reward;
+        AdActionManager.Instance.AskForAd(() => rewarded++, () => cancelled++);
+        Do("wait 1.5");
+        Assert.Equal((1, 1), (rewarded, cancelled));
     }
 
     [Theory]
