@@ -193,6 +193,7 @@ public class UIManager : MonoBehaviour {
     public RectTransform rect_crossPromoSquare;
     public Text txt_RaceStartScreen;
     public Text txt_WheelCountStartScreen;
+    private Coroutine wheelCountCoroutine;
 
     private Dictionary<int, bool> dic_coins_jump_rewards;
 
@@ -326,8 +327,9 @@ public class UIManager : MonoBehaviour {
 
             txt_RaceStartScreen.text = SC_LanguageManager.GetText(50) + " " + SC_SaveManager.saveContainer.i_levels;
 
-            StopCoroutine("ChangeWheelCountWithDelay");
-            StartCoroutine(ChangeWheelCountWithDelay(0.5f, txt_WheelCountStartScreen));
+            if (wheelCountCoroutine != null)
+                StopCoroutine(wheelCountCoroutine);
+            wheelCountCoroutine = StartCoroutine(ChangeWheelCountWithDelay(0.5f, txt_WheelCountStartScreen));
         }
     }
 
@@ -381,9 +383,9 @@ public class UIManager : MonoBehaviour {
 
     public void OnclickOpenFacebookPage()
     {
-        StopCoroutine(OpenFacebookPage());
-        StopCoroutine(OpenInstagramPage());
-        StartCoroutine(OpenFacebookPage());
+        StopCoroutine("OpenFacebookPage");
+        StopCoroutine("OpenInstagramPage");
+        StartCoroutine("OpenFacebookPage");
 
     }
     /// <summary>
@@ -407,9 +409,9 @@ public class UIManager : MonoBehaviour {
 
     public void OnclickOpenInstagramPage()
     {
-        StopCoroutine(OpenFacebookPage());
-        StopCoroutine(OpenInstagramPage());
-        StartCoroutine(OpenInstagramPage());
+        StopCoroutine("OpenFacebookPage");
+        StopCoroutine("OpenInstagramPage");
+        StartCoroutine("OpenInstagramPage");
 
     }
     IEnumerator OpenInstagramPage()
