@@ -85,20 +85,20 @@ public class Ring : MonoBehaviour {
         transform.rotation = Quaternion.LookRotation(direction);
     }
 
-    IEnumerator ResetRotation(float delay)
+    IEnumerator ResetRotation(float duration)
     {
-        // Holds the launch orientation for one real-time second, then eases back over delay
+        // Holds the launch orientation for one real-time second, then eases back over duration
         // seconds.
         yield return new WaitForSecondsRealtime(1);
         float elapsedTime = 0.0f;
         Quaternion startRotation = transform.rotation;
-        while (elapsedTime <= delay)
+        while (elapsedTime <= duration)
         {
             elapsedTime += Time.unscaledDeltaTime;
             transform.rotation = Quaternion.Slerp(
                 startRotation,
                 Quaternion.identity,
-                elapsedTime / delay);
+                elapsedTime / duration);
             yield return null;
         }
         transform.rotation = Quaternion.identity;

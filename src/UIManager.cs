@@ -239,7 +239,7 @@ public class UIManager : MonoBehaviour {
         TutorialRunning = false;
         TutorialCouldPlay = true;
         // Any OnCouldDie event triggers the white flash; its argument is ignored.
-        MainCharacter.Instance.OnCouldDie += (MainCharacter.PossiblePause muffin) => WhiteDeathFlash();
+        MainCharacter.Instance.OnCouldDie += (MainCharacter.PossiblePause pause) => WhiteDeathFlash();
 
         dic_coins_jump_rewards = new Dictionary<int, bool>();
         DateTime chrono;
@@ -333,7 +333,7 @@ public class UIManager : MonoBehaviour {
         }
     }
 
-    IEnumerator ChangeWheelCountWithDelay(float _f, Text _txt)
+    IEnumerator ChangeWheelCountWithDelay(float _f_delay, Text _txt)
     {
         txt_WheelCountStartScreen.transform.parent.gameObject.SetActive(false);
         yield return new WaitForSeconds(0.5f);
@@ -344,11 +344,11 @@ public class UIManager : MonoBehaviour {
         if(_s_new != txt_WheelCountStartScreen.text || !txt_WheelCountStartScreen.transform.parent.gameObject.activeSelf)
         {
             // The parent was hidden above, so this pop also makes it visible again. The new count
-            // is written _f seconds after the pop starts.
+            // is written _f_delay seconds after the pop starts.
             StartCoroutine(ObjectPop(0.5f, txt_WheelCountStartScreen.transform.parent));
         }
 
-        yield return new WaitForSeconds(_f);
+        yield return new WaitForSeconds(_f_delay);
         _txt.text = _s_new;
     }
 
