@@ -656,32 +656,31 @@ public class UIManager : MonoBehaviour {
     private IEnumerator FadeAndOptionalInvoke(Color color, float fadeIn, float fadeOut, float length, Action toInvoke = null)
     {
         overlayAlphaColor.gameObject.SetActive(true);
-        Color deathFlash = color;
         float startTime = Time.timeSinceLevelLoad;
         float duration = fadeIn;
 
         while (Time.timeSinceLevelLoad <= startTime + duration)
         {
-            deathFlash.a = Mathf.Lerp(0,1, (Time.timeSinceLevelLoad - startTime) / duration);
-            overlayAlphaColor.color = deathFlash;
+            color.a = Mathf.Lerp(0,1, (Time.timeSinceLevelLoad - startTime) / duration);
+            overlayAlphaColor.color = color;
             yield return null;
         }
         // Alpha is forced to exactly 1 before the callback, so whatever the callback changes
         // happens under a fully covered screen.
-        deathFlash.a = 1;
-        overlayAlphaColor.color = deathFlash;
+        color.a = 1;
+        overlayAlphaColor.color = color;
         toInvoke?.Invoke();
         yield return new WaitForSecondsRealtime(length);
         startTime = Time.timeSinceLevelLoad;
         duration = fadeOut;
         while (Time.timeSinceLevelLoad <= startTime + duration)
         {
-            deathFlash.a = Mathf.Lerp(1, 0, (Time.timeSinceLevelLoad - startTime) / duration);
-            overlayAlphaColor.color = deathFlash;
+            color.a = Mathf.Lerp(1, 0, (Time.timeSinceLevelLoad - startTime) / duration);
+            overlayAlphaColor.color = color;
             yield return null;
         }
-        deathFlash.a = 0;
-        overlayAlphaColor.color = deathFlash;
+        color.a = 0;
+        overlayAlphaColor.color = color;
         overlayAlphaColor.gameObject.SetActive(false);
     }
 
