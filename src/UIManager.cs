@@ -9,7 +9,7 @@ public class UIManager : MonoBehaviour {
 
     public static UIManager Instance { get; private set; }
 
-    [field: HeaderAttribute("Ad Related")]
+    [field: Header("Ad Related")]
     [field: SerializeField]
     public DeathScreenReviveOrSkip DeathReviveSkip { get; private set; }
     [field: SerializeField]
@@ -22,7 +22,7 @@ public class UIManager : MonoBehaviour {
 
     #region MAIN_MENU_COMPONENTS
 
-    [HeaderAttribute("Win / Lose Screens")]
+    [Header("Win / Lose Screens")]
     [SerializeField]
     private Transform startScreen;
     [SerializeField]
@@ -40,11 +40,11 @@ public class UIManager : MonoBehaviour {
     [SerializeField]
     private Text txtTimer;
 
-    [HeaderAttribute("Win / Lose Colors")]
+    [Header("Win / Lose Colors")]
     [SerializeField]
     private WinLossColors winLossColors;
 
-    [HeaderAttribute("Fade Effect")]
+    [Header("Fade Effect")]
     [SerializeField]
     private Image overlayAlphaColor;
     [SerializeField]
@@ -66,7 +66,7 @@ public class UIManager : MonoBehaviour {
     [Range(0.01f, 1f)]
     private float levelFadeDuration = 0.15f;
 
-    [HeaderAttribute("HUD")]
+    [Header("HUD")]
     [SerializeField]
     private Transform t_HudScreen;
     [SerializeField]
@@ -86,7 +86,7 @@ public class UIManager : MonoBehaviour {
     [SerializeField]
     private Sprite sprite_chunkNotDone;
 
-    [HeaderAttribute("Coins HUD")]
+    [Header("Coins HUD")]
     [SerializeField]
     private Transform coin_global_hud;
     [SerializeField]
@@ -100,7 +100,7 @@ public class UIManager : MonoBehaviour {
     [SerializeField]
     private Text txt_coinMultiplyBtn;
 
-    [HeaderAttribute("Tutorial")]
+    [Header("Tutorial")]
     [SerializeField]
     private TapToPlay _tapToPlay;
     [field: SerializeField]
@@ -117,13 +117,13 @@ public class UIManager : MonoBehaviour {
     public Coroutine TutorialCoroutine;
     public bool TutorialCouldPlay { get; set; }
 
-    [HeaderAttribute("General")]
+    [Header("General")]
     public AnimationCurve animationPop;
     public AnimationCurve animationFade;
 
     //END SCREEN
 
-    [HeaderAttribute("End Screen Animations")]
+    [Header("End Screen Animations")]
     [SerializeField]
     private Transform t_placement;
     [SerializeField]
@@ -162,7 +162,7 @@ public class UIManager : MonoBehaviour {
     private Transform btnMultiply;
     
 
-    [HeaderAttribute("Parameters")]
+    [Header("Parameters")]
     [SerializeField]
     private Transform parametersScreens;
     [SerializeField]
@@ -179,15 +179,15 @@ public class UIManager : MonoBehaviour {
     //private
     private bool leftAppFacebook = false, leftAppInstagram = false;
 
-    [HeaderAttribute("RateTheGame")]
+    [Header("RateTheGame")]
     [SerializeField]
     private Transform PopUpNotationScreen;
 
-    [HeaderAttribute("WheelOfFortune")]
+    [Header("WheelOfFortune")]
 
     public GameObject whellOfFortuneScreen;
 
-    [HeaderAttribute("other")]
+    [Header("other")]
     public GameObject go_recordLine, go_cur_long_jump;
     public CoinFollow coin_follow;
     public RectTransform rect_crossPromoSquare;
