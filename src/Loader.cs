@@ -72,12 +72,10 @@ public class Loader : KetchappCallbackBehaviour
     private static void MyOnCommandCenterUpdateFunction()
     {
 
-        float result;
-        bool result2 = float.TryParse(GameAnalytics.GetCommandCenterValueAsString("inter_timer"), out result);
-        if (result2)
+        if (float.TryParse(GameAnalytics.GetCommandCenterValueAsString("inter_timer"), out float result))
         {
             Debug.Log(result);
-            AdManager.f_interstitialTimerStartValue = (result);
+            AdManager.f_interstitialTimerStartValue = result;
         }
     }
 

@@ -63,8 +63,7 @@ public class MainCamera : MonoBehaviour
     {
         float elapsedTime = 0f;
         float startFov = cam.fieldOfView;
-        Vector3 realOffset;
-        realOffset = cam.transform.position - target.position;
+        Vector3 realOffset = cam.transform.position - target.position;
 
         // Zero damping during the zoom keeps the camera on the lerped offset each frame.
         smoothTime = 0f;

@@ -913,7 +913,7 @@ public class UIManager : MonoBehaviour {
         float scale = 0;
         while (Time.realtimeSinceStartup <= StartTime + duration)
         {
-            scale = 1 * animationPop.Evaluate((Time.realtimeSinceStartup - StartTime) / duration);
+            scale = animationPop.Evaluate((Time.realtimeSinceStartup - StartTime) / duration);
             _t_Object.localScale = new Vector3(scale, scale, scale);
             yield return null;
         }
@@ -1014,7 +1014,7 @@ public class UIManager : MonoBehaviour {
         float StartTime = Time.realtimeSinceStartup;
         while (Time.realtimeSinceStartup <= StartTime + duration)
         {
-            cR.SetAlpha(1 * animationFade.Evaluate((Time.realtimeSinceStartup - StartTime) / duration));
+            cR.SetAlpha(animationFade.Evaluate((Time.realtimeSinceStartup - StartTime) / duration));
             yield return null;
         }
         cR.SetAlpha(1);
