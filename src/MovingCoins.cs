@@ -6,7 +6,7 @@ public class MovingCoins : MonoBehaviour {
     [SerializeField] bool _clockwise = true;
 
     void Update () {
-        // Turns DetachSpeedForward...
+        // Spins about the x axis, one way or the other.
         transform.Rotate(Time.deltaTime * _spinSpeed * (_clockwise ? Vector3.right : Vector3.left));
     }
 }
