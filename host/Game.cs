@@ -117,17 +117,18 @@ public class Game
         Set(player, "crown", named["Player crown"]);
         Fill(player, player.transform);
         // Three AIs with their own speeds: one takes the ring's boost, one hits the obstacles.
-        var ais = new[] { (6f, new Vector3(0, 24, 36), true, false), (28f, new Vector3(0, 8, 40), false, true), (35f, new Vector3(0, 22, 45), false, false) };
+        (float runSpeed, Vector3 jumpVelocity, bool takeBoosts, bool collideWithObstacles)[] ais =
+            { (6f, new Vector3(0, 24, 36), true, false), (28f, new Vector3(0, 8, 40), false, true), (35f, new Vector3(0, 22, 45), false, false) };
         for (int i = 0; i < ais.Length; i++)
         {
             GameObject go = Racer("AI " + (i + 1), 0);
             Label("AI " + (i + 1) + " rank", go.transform).gameObject.SetActive(false);
             AI ai = go.AddComponent<AI>();
             Set(ai, "crown", named[go.name + " crown"]);
-            Set(ai, "runSpeed", ais[i].Item1);
-            Set(ai, "jumpVelocity", ais[i].Item2);
-            ai.takeBoosts = ais[i].Item3;
-            ai.collideWithObstacles = ais[i].Item4;
+            Set(ai, "runSpeed", ais[i].runSpeed);
+            Set(ai, "jumpVelocity", ais[i].jumpVelocity);
+            ai.takeBoosts = ais[i].takeBoosts;
+            ai.collideWithObstacles = ais[i].collideWithObstacles;
         }
 
         GameObject gameplayCamera = Make("Gameplay Camera");
